@@ -29,7 +29,7 @@ void Obsluz(TcpClient klient) {
       var (typ, dane) = Czytaj(s);
       if (typ == 0x12) Wyslij(s, [0, 0, 11, 0, 6, 1, 0, 17, 0, 1, 0xFF, 16, 0, 0x10, 0, 0, 0, 2]);
       else if (typ == 0x10) Wyslij(s, Odpowiedz(w => LoginAck(w)));
-      else if (typ == 0x01) Wyslij(s, Odpowiedz(w => Zapytanie(w, Encoding.Unicode.GetString(dane, BitConverter.ToInt32(dane), dane.Length - BitConverter.ToInt32(dane)))));
+      else if (typ == 0x01) Wyslij(s, Odpowiedz(w => Zapytanie(w, Encoding.Unicode.GetString(dane[BitConverter.ToInt32(dane)..]))));
     }
   } catch (Exception) {
   }

@@ -83,8 +83,8 @@ public abstract class GoNetImportApp {
       t.Commit();
       L.Info("");
       L.Info(statMagazyny.ToString());
-      if (opcjegimp.ImpTowary) L.Info(statTowary.ToString());
-      if (opcjegimp.ImportStanyM) L.Info(statStany.ToString());
+      L.Info(statTowary.ToString());
+      L.Info(statStany.ToString());
     } catch (Exception e) {
       L.Error(e.Message);
       Environment.ExitCode = 1;
