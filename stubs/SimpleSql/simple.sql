@@ -24,7 +24,7 @@ insert into dbo.wytwor values
   (101, 'mlotek', 'Młotek 300 g', 1, 1, 280, null),
   (102, 'MLOTEK', 'Młotek 500 g', 1, 1, 280, null),
   (103, 'MONTAZ', 'Montaż', 2, 2, 395, null),
-  (104, 'PALETA', 'Paleta EUR', 1, 1, 280, null),
+  (104, 'PALETA', 'Paleta EUR', null, 1, 280, null),
   (105, 'SEGREGATOR', 'Segregator A4', 1, 1, 500, null),
   (106, 'BEZREJ', 'Towar bez rejestru', 1, 1, 280, null),
   (107, 'KLUCZ' || char(13) || char(10), 'Klucz płaski 10', 1, 1, 281, null),

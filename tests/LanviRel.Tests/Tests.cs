@@ -71,7 +71,7 @@ public class LanviRelTests(SimpleStandIn simple) : IClassFixture<SimpleStandIn> 
     }
     Assert.Equal("MG01,MG02", Wartosc("select group_concat(KOD) from (select KOD from MAGAZYNY where IDSYSTEMU = 13 order by KOD)"));
     Assert.Equal("KLUCZ 0 0 6 0 NARZEDZIA ELEKTRONARZEDZIA 23% szt ;MLOTEK 0 0 0 0 NARZEDZIA NARZEDZIA 23% szt ;"
-      + "MONTAZ 0 0 0 1 USLUGI USLUGI zw godz ;PALETA 0 0 0 4 NARZEDZIA NARZEDZIA 23% szt ;"
+      + "MONTAZ 0 0 0 1 USLUGI USLUGI zw godz ;PALETA 0 0 0 4 NARZEDZIA NARZEDZIA  szt ;"
       + "WKR-01 120.5 90 8 0 NARZEDZIA ELEKTRONARZEDZIA 23% szt Z ładowarką",
       Wartosc("select group_concat(x, ';') from (select concat_ws(' ', SKROT, CENA0, CENA1, ILOSC, IDRODZAJU, GRUPA, PODGRUPA, VAT, JM, UWAGI) x from TOWARY order by SKROT)"));
     const string stany = "select group_concat(x, ';') from (select concat_ws(' ', t.SKROT, m.KOD, s.ILOSC) x from STANYMAG s "

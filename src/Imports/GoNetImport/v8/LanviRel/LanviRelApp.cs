@@ -98,7 +98,7 @@ public class LanviRelApp : GoNetImportApp {
     => DB.ImportujMagazyn(t, MagazynyIdx, s, r.Get<int>("ID"), r.Get<string>("KOD"), r.Get<string>("NAZWA"));
   public override int OnImportujTowar(IDbTransaction t, DataRow r, ImportStat2 s) {
     
-    var vat = r.Field<string>("VAT").Trim();
+    var vat = (r.Field<string>("VAT") ?? "").Trim();
     if (vat.IsDigitsOnly()) vat += "%";
 
     return DB.ImportujTowarSkrot(
