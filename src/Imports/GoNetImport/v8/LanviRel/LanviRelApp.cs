@@ -61,12 +61,12 @@ public class LanviRelApp : GoNetImportApp {
     L?.Info("");
 
     L?.Info("Unikalność skrótów nazw towaru ...");
-    var c = FKDB.GetDataTable(TowaryDubleSQL, out var r);
+    var c = FKDB.GetDataTable(TowaryDubleSQL, out var duble);
     if (c > 0) {
       L.Error($"Znaleziono powtórzenia {c} skrótów towarów (bez względu na wielkość znaków)!");
 
       L.Debug("Skrót;Ilość");
-      foreach (DataRow tr in r.Rows) {
+      foreach (DataRow tr in duble.Rows) {
         L.Debug($"{tr["SKROTNAZWY"]};{tr["Cnt"]}");
       }
     }
