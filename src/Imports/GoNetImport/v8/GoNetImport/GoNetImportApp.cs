@@ -31,8 +31,8 @@ public class ImportStat3 : ImportStat { }
 public class ImportStat4 : ImportStat { }
 public class MagStat : ImportStat {
   readonly List<string> niezapisane = [];
-  public void Add(int kod, int idTowaruFK, string skrot, string magazyn, decimal ilosc, int id) {
-    niezapisane.Add($" - kod {kod}: towar {idTowaruFK} \"{skrot}\" (id GoNet {id}), magazyn {magazyn}, ilość {ilosc}");
+  public void Add(int kod, int idTowaruFK, string skrot, string magazyn, decimal ilosc, int idTowaru) {
+    niezapisane.Add($" - kod {kod}: towar {idTowaruFK} \"{skrot}\" (id GoNet {idTowaru}), magazyn {magazyn}, ilość {ilosc}");
     Pominiete++;
   }
   public override string ToString() => string.Join(Environment.NewLine, [base.ToString(), .. niezapisane]);

@@ -128,28 +128,28 @@ public class LanviRelApp : GoNetImportApp {
   }
   public override int OnImportujStanMagazynowy(IDbTransaction t, DataRow r, MagStat s) {
     
-    int towId = -1;
+    int idStanu = -1;
     
-    var id = ImportujTowary(r.Get<int>("IDTOWARU"), t);
-    var idm = MagazynyIdx.Get(r.Get<int>("IDMAGAZYNU"));
+    var idTowaru = ImportujTowary(r.Get<int>("IDTOWARU"), t);
+    var idMagazynu = MagazynyIdx.Get(r.Get<int>("IDMAGAZYNU"));
     
-    if (id > 0 && idm > 0 ) {
-      towId = DB.ImportujStanMagazynowySkrot(
+    if (idTowaru > 0 && idMagazynu > 0 ) {
+      idStanu = DB.ImportujStanMagazynowySkrot(
       t,
       s,
-      id,
+      idTowaru,
       r.Get<string>("SKROTNAZWY"),
       r.Get<int>("IDTOWARU"),
-      idm,
+      idMagazynu,
       r.Get<decimal>("ILOSC"),
       decimal.Zero,
       "",
       r.Get<string>("MAGAZYN"));
     } else {
-      s.Add(9, r.Get<int>("IDTOWARU"), r.Get<string>("SKROTNAZWY").ToUpper(), r.Get<string>("MAGAZYN").ToUpper(), r.Get<decimal>("ILOSC"), id);
+      s.Add(9, r.Get<int>("IDTOWARU"), r.Get<string>("SKROTNAZWY").ToUpper(), r.Get<string>("MAGAZYN").ToUpper(), r.Get<decimal>("ILOSC"), idTowaru);
     }
 
-    return towId;
+    return idStanu;
   }
   public override void OnImportujDokumentMagazynowy(IDbTransaction t, DataRow r, ImportStat3 s) {
   }
